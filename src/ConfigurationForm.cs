@@ -352,14 +352,14 @@ namespace Evdador.Podium.Config
 					}
 				}
 			}
-			catch (ConfigPermissionException)
+			catch (ConfigPermissionException cpe)
 			{
-				string message = string.Format(Sr.GetString("ReadOnlyConfigFile"));
+				string message = string.Format(Sr.GetString("ReadOnlyConfigFile", cpe.Filename));
 				MessageBox.Show(message, ProductApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
 			catch (ConfigFileNotFoundException cfnfe)
 			{
-				string message = string.Format(Sr.GetString("FileLoadError", cfnfe.Filename));
+				string message = string.Format(Sr.GetString("FileLoadError", cfnfe.Filename, config.GetConfigFileDirectory()));
 				MessageBox.Show(message, ProductApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
 			catch (ConfigDirectoryNotFoundException cdnfe)
@@ -556,13 +556,13 @@ namespace Evdador.Podium.Config
 			catch (ConfigPermissionException cpe)
 			{
 				Trace.WriteLine(cpe, TraceLevel.Error);
-				MessageBox.Show(Sr.GetString("ReadOnlyConfigFile"), ProductApplicationName, MessageBoxButtons.OK,
+				MessageBox.Show(Sr.GetString("ReadOnlyConfigFile", cpe.Filename), ProductApplicationName, MessageBoxButtons.OK,
 					MessageBoxIcon.Error);
 			}
 			catch (ConfigFileNotFoundException cfnfe)
 			{
 				Trace.WriteLine(cfnfe, TraceLevel.Error);
-				MessageBox.Show(Sr.GetString("FileLoadError", cfnfe.Filename), ProductApplicationName,
+				MessageBox.Show(Sr.GetString("FileLoadError", cfnfe.Filename, config.GetConfigFileDirectory()), ProductApplicationName,
 					MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
 			catch (ConfigDirectoryNotFoundException cdnfe)

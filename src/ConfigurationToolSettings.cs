@@ -518,7 +518,7 @@ namespace Evdador.Podium.Config
             {
                 ResetAll();
 
-                String sErrMsg = String.Format(Sr.GetString("FileLoadError", cfnfe.Filename));
+                String sErrMsg = String.Format(Sr.GetString("FileLoadError", cfnfe.Filename, PodcastConfiguration.GetInstance().GetConfigFileDirectory()));
                 System.Windows.Forms.MessageBox.Show(sErrMsg, ConfigurationForm.ProductApplicationName,
                                                     MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
@@ -526,7 +526,7 @@ namespace Evdador.Podium.Config
             {
                 ResetAll();
                 
-                String sErrMsg = String.Format(Sr.GetString("FileLoadError", fnfe.FileName));
+                String sErrMsg = String.Format(Sr.GetString("FileLoadError", fnfe.FileName, PodcastConfiguration.GetInstance().GetConfigFileDirectory()));
                 System.Windows.Forms.MessageBox.Show(sErrMsg, ConfigurationForm.ProductApplicationName,
                                                     MessageBoxButtons.OK, MessageBoxIcon.Error);
             }

@@ -543,7 +543,8 @@ namespace Evdador.Podium.Config {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Failed to connect to the FTP site given the details entered.
+        ///   Looks up a localized string similar to Failed to connect to the FTP site given the details entered
+        ///{0}.
         /// </summary>
         internal static string TestFtpConnectionFailed {
             get {

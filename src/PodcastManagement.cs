@@ -112,7 +112,8 @@ namespace Evdador.Podium.Config
 			// 
 			// m_SpaceAvailableLabel
 			// 
-			this.m_SpaceAvailableLabel.AutoSize = true;
+			// Not AutoSize: under Mono an empty label that sizes itself hides m_errorLabel.
+			this.m_SpaceAvailableLabel.AutoSize = false;
 			this.m_SpaceAvailableLabel.Location = new System.Drawing.Point(426, 18);
 			this.m_SpaceAvailableLabel.Name = "m_SpaceAvailableLabel";
 			this.m_SpaceAvailableLabel.Size = new System.Drawing.Size(0, 13);
