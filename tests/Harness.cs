@@ -164,7 +164,8 @@ namespace Evdador.Podium.Config.Tests
 
 		public static object Call(object owner, string method, params object[] args)
 		{
-			return owner.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(owner, args);
+			return owner.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance, null,
+				args.Select(arg => arg.GetType()).ToArray(), null).Invoke(owner, args);
 		}
 
 		public static void SelectTab(ConfigurationForm form, string page)

@@ -1,0 +1,101 @@
+using System.Linq;
+using System.Windows.Forms;
+using FluentFTP;
+using Xunit;
+using static Evdador.Podium.Config.Tests.Harness;
+
+namespace Evdador.Podium.Config.Tests
+{
+	public class DeleteTests
+	{
+		private static PodcastManagement ShowPodcasts(ConfigurationForm form)
+		{
+			SelectTab(form, "m_podcastManagementTab");
+			PodcastManagement panel = Get<PodcastManagement>(form, "m_podcastManagement");
+			WaitFor(() => Get<Button>(panel, "m_deletePodcastButton").Enabled);
+			return panel;
+		}
+
+		private static ListView Select(PodcastManagement panel, params string[] names)
+		{
+			ListView list = Get<ListView>(panel, "m_podcastListView");
+			foreach (ListViewItem item in list.Items)
+			{
+				item.Selected = names.Contains(item.Text);
+			}
+			return list;
+		}
+
+		private static string[] OnServer(string folder)
+		{
+			using (FtpClient client = Ftp())
+			{
+				return client.GetListing(folder).Select(item => item.Name).OrderBy(name => name).ToArray();
+			}
+		}
+
+		private static string[] Names(ListView list)
+		{
+			return list.Items.Cast<ListViewItem>().Select(item => item.Text).ToArray();
+		}
+
+		[Fact]
+		public void DeleteButtonRemovesTheSelectedPodcasts()
+		{
+			Ui(delegate
+			{
+				string folder = NewPodcastFolder("kilo", "lima", "mike");
+				NewOptionsFolder(config => UseServer(config, folder));
+				PodcastManagement panel = ShowPodcasts(Start());
+				// Names that are not part of the folder's path: the list drops the first item whose
+				// name the deleted path contains.
+				ListView list = Select(panel, "kilo", "mike");
+				Get<Button>(panel, "m_deletePodcastButton").PerformClick();
+				WaitFor(() => list.Items.Count == 1 && list.Enabled);
+				Assert.Equal(new[] { "lima" }, Names(list));
+				Assert.Equal(new[] { "lima" }, OnServer(folder));
+			});
+		}
+
+		[Fact]
+		public void DeleteKeyRemovesThePodcastAndClosingMeanwhileAsksFirst()
+		{
+			Ui(delegate
+			{
+				string folder = NewPodcastFolder("kilo", "lima");
+				NewOptionsFolder(config => UseServer(config, folder));
+				ConfigurationForm form = Start();
+				ListView list = Select(ShowPodcasts(form), "kilo");
+				var seen = Answering(delegate
+				{
+					Call(Get<PodcastManagement>(form, "m_podcastManagement"), "OnKeyDown", list, new KeyEventArgs(Keys.Delete));
+					form.Close();
+				}, Reply(DialogResult.No));
+				Assert.Equal(new[] { Text("ConfirmQuitWhileBusy") }, seen);
+				WaitFor(() => list.Items.Count == 1 && list.Enabled);
+				Assert.False(form.IsDisposed);
+				Assert.Equal(new[] { "lima" }, OnServer(folder));
+			});
+		}
+
+		[Fact]
+		public void AFailureIsShownAndTheListReloaded()
+		{
+			Ui(delegate
+			{
+				string folder = NewPodcastFolder("kilo", "lima");
+				NewOptionsFolder(config => UseServer(config, folder));
+				PodcastManagement panel = ShowPodcasts(Start());
+				using (FtpClient client = Ftp())
+				{
+					client.DeleteDirectory(folder + "/kilo");
+				}
+				ListView list = Select(panel, "kilo");
+				var seen = Answering(() => Get<Button>(panel, "m_deletePodcastButton").PerformClick(), Reply(DialogResult.OK));
+				Assert.Single(seen);
+				Assert.StartsWith(Text("PodcastDeleteError", "kilo", "").Trim(), seen[0]);
+				WaitFor(() => list.Enabled && Names(list).SequenceEqual(new[] { "lima" }));
+			});
+		}
+	}
+}
