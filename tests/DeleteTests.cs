@@ -34,11 +34,6 @@ namespace Evdador.Podium.Config.Tests
 			}
 		}
 
-		private static string[] Names(ListView list)
-		{
-			return list.Items.Cast<ListViewItem>().Select(item => item.Text).ToArray();
-		}
-
 		[Fact]
 		public void DeleteButtonRemovesTheSelectedPodcasts()
 		{

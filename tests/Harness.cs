@@ -174,6 +174,11 @@ namespace Evdador.Podium.Config.Tests
 			Application.DoEvents();
 		}
 
+		public static string[] Names(ListView list)
+		{
+			return list.Items.Cast<ListViewItem>().Select(item => item.Text).ToArray();
+		}
+
 		public static void WaitFor(Func<bool> condition)
 		{
 			Stopwatch watch = Stopwatch.StartNew();

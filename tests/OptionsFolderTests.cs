@@ -60,6 +60,16 @@ namespace Evdador.Podium.Config.Tests
 		}
 
 		[Fact]
+		public void ARememberedFolderThatIsGoneIsReportedAtStart()
+		{
+			Ui(delegate
+			{
+				Directory.Delete(NewOptionsFolder(config => { }), true);
+				Assert.Equal(new[] { Text("DirectoryNotFound") }, Answering(() => Start(), Reply(DialogResult.OK)));
+			});
+		}
+
+		[Fact]
 		public void AFolderThatDoesNotExistIsRefused()
 		{
 			Ui(delegate

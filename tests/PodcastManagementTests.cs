@@ -25,7 +25,7 @@ namespace Evdador.Podium.Config.Tests
 
 		private static string[] Names(PodcastManagement panel)
 		{
-			return Get<ListView>(panel, "m_podcastListView").Items.Cast<ListViewItem>().Select(item => item.Text).ToArray();
+			return Harness.Names(Get<ListView>(panel, "m_podcastListView"));
 		}
 
 		private static string Error(PodcastManagement panel)
