@@ -478,9 +478,8 @@ namespace Evdador.Podium.Config
 						{
 							ListViewItem item = m_podcastListView.Items[i];
 							string itemName = item.Text;
-							// Only the first item whose name occurs within the deleted path is
-							// removed.
-							if (deletePodcast.PodcastPath.Contains(itemName))
+							// The item whose name is the last part of the deleted path is removed.
+							if (deletePodcast.PodcastPath.Substring(deletePodcast.PodcastPath.LastIndexOf('/') + 1) == itemName)
 							{
 								m_podcastListView.Items.RemoveAt(i);
 								break;

@@ -39,16 +39,15 @@ namespace Evdador.Podium.Config.Tests
 		{
 			Ui(delegate
 			{
-				string folder = NewPodcastFolder("kilo", "lima", "mike");
+				string folder = NewPodcastFolder("Show", "Show Two", "mike");
 				NewOptionsFolder(config => UseServer(config, folder));
 				PodcastManagement panel = ShowPodcasts(Start());
-				// Names that are not part of the folder's path: the list drops the first item whose
-				// name the deleted path contains.
-				ListView list = Select(panel, "kilo", "mike");
+				// "Show" is part of the deleted path of "Show Two": only the deleted rows leave.
+				ListView list = Select(panel, "Show Two", "mike");
 				Get<Button>(panel, "m_deletePodcastButton").PerformClick();
 				WaitFor(() => list.Items.Count == 1 && list.Enabled);
-				Assert.Equal(new[] { "lima" }, Names(list));
-				Assert.Equal(new[] { "lima" }, OnServer(folder));
+				Assert.Equal(new[] { "Show" }, Names(list));
+				Assert.Equal(new[] { "Show" }, OnServer(folder));
 			});
 		}
 
@@ -57,10 +56,10 @@ namespace Evdador.Podium.Config.Tests
 		{
 			Ui(delegate
 			{
-				string folder = NewPodcastFolder("kilo", "lima");
+				string folder = NewPodcastFolder("Talk", "Talk Radio");
 				NewOptionsFolder(config => UseServer(config, folder));
 				ConfigurationForm form = Start();
-				ListView list = Select(ShowPodcasts(form), "kilo");
+				ListView list = Select(ShowPodcasts(form), "Talk Radio");
 				var seen = Answering(delegate
 				{
 					Call(Get<PodcastManagement>(form, "m_podcastManagement"), "OnKeyDown", list, new KeyEventArgs(Keys.Delete));
@@ -69,7 +68,8 @@ namespace Evdador.Podium.Config.Tests
 				Assert.Equal(new[] { Text("ConfirmQuitWhileBusy") }, seen);
 				WaitFor(() => list.Items.Count == 1 && list.Enabled);
 				Assert.False(form.IsDisposed);
-				Assert.Equal(new[] { "lima" }, OnServer(folder));
+				Assert.Equal(new[] { "Talk" }, Names(list));
+				Assert.Equal(new[] { "Talk" }, OnServer(folder));
 			});
 		}
 
