@@ -629,6 +629,7 @@ namespace Evdador.Podium.Config
 			}
 			else
 			{
+				m_anonymousCheckBox.Checked = false;
 				m_usernameTextBox.Text = config.FtpUsername;
 				m_passwordTextBox.Text = config.FtpPassword;
 			}
@@ -911,32 +912,41 @@ namespace Evdador.Podium.Config
 																			  settings.Port, settings.Username,
 																			  settings.Password, settings.Anonymous);
 			folderBrowserForm.Log = new StreamWriter(new FtpLogStream());
+			// The dialog and its log are released on every way out, the connection with them.
 			try
 			{
-				// A false result from Connect returns quietly. An ArgumentException is treated as
-				// an invalid address.
-				if (!folderBrowserForm.Connect())
+				try
 				{
+					// A false result from Connect returns quietly. An ArgumentException is treated as
+					// an invalid address.
+					if (!folderBrowserForm.Connect())
+					{
+						return;
+					}
+				}
+				catch (ArgumentException)
+				{
+					MessageBox.Show(Sr.GetString("FtpAddressInvalid"), Sr.GetString("FTPConnectionError"),
+									MessageBoxButtons.OK, MessageBoxIcon.Error);
 					return;
 				}
+				DialogResult result = folderBrowserForm.ShowDialog(this);
+				switch (result)
+				{
+					// Only OK copies the chosen folder. Cancel and Abort leave the text box as it was.
+					case DialogResult.OK:
+						m_podcastFolderTextBox.Text = folderBrowserForm.SelectedDirectory;
+						break;
+					case DialogResult.Cancel:
+						break;
+					case DialogResult.Abort:
+						break;
+				}
 			}
-			catch (ArgumentException)
+			finally
 			{
-				MessageBox.Show(Sr.GetString("FtpAddressInvalid"), Sr.GetString("FTPConnectionError"),
-								MessageBoxButtons.OK, MessageBoxIcon.Error);
-				return;
-			}
-			DialogResult result = folderBrowserForm.ShowDialog(this);
-			switch (result)
-			{
-				// Only OK copies the chosen folder. Cancel and Abort leave the text box as it was.
-				case DialogResult.OK:
-					m_podcastFolderTextBox.Text = folderBrowserForm.SelectedDirectory;
-					break;
-				case DialogResult.Cancel:
-					break;
-				case DialogResult.Abort:
-					break;
+				folderBrowserForm.Dispose();
+				folderBrowserForm.Log.Dispose();
 			}
 		}
 
@@ -1012,11 +1022,12 @@ namespace Evdador.Podium.Config
 		}
 
 		/// <summary>
-		/// Both flags are cleared before each attempt, so a late result or timeout from an earlier
-		/// attempt cannot count for the new one. The timer fires once (AutoReset is false) after
-		/// ConnectionTimeout seconds, 60 × 1000 = 60000 ms. SynchronizingObject makes Elapsed run
-		/// on the UI thread, the same thread the result handlers reach through Invoke, so the two
-		/// flags are only read and written there.
+		/// Both flags are cleared before each attempt, and only the timer of the latest attempt is
+		/// heeded, so a timeout from an earlier attempt cannot count for the new one. The timer
+		/// fires once (AutoReset is false) after ConnectionTimeout seconds, 60 × 1000 = 60000 ms.
+		/// SynchronizingObject makes Elapsed run on the UI thread, the same thread the result
+		/// handlers reach through Invoke, so the two flags and the timer field are only read and
+		/// written there.
 		/// </summary>
 		private System.Timers.Timer InitialiseTimeoutTimer()
 		{
@@ -1027,6 +1038,7 @@ namespace Evdador.Podium.Config
 			timer.AutoReset = false;
 			timer.Interval = ConnectionTimeout*1000;
 			timer.SynchronizingObject = this;
+			m_timeoutTimer = timer;
 			return timer;
 		}
 
@@ -1035,7 +1047,7 @@ namespace Evdador.Podium.Config
 			// Runs only if no result arrived within the timeout. It marks the attempt timed out,
 			// asks the configuration to drop the test connection, and re-enables the tabs that
 			// CheckFtp disabled.
-			if (!m_connectionCompleted)
+			if (sender == m_timeoutTimer && !m_connectionCompleted)
 			{
 				Trace.WriteLine("Can I FTP? has timed out!", TraceLevel.Info);
 				m_timedOut = true;
@@ -1055,7 +1067,7 @@ namespace Evdador.Podium.Config
 
 		void TestConnectionTimeoutTimer_Elapsed(object sender, ElapsedEventArgs e)
 		{
-			if (!m_connectionCompleted)
+			if (sender == m_timeoutTimer && !m_connectionCompleted)
 			{
 				Trace.WriteLine("Test Connection has timed out!", TraceLevel.Info);
 				m_timedOut = true;
@@ -1101,6 +1113,7 @@ namespace Evdador.Podium.Config
 		private bool m_forceClose;
 		private bool m_timedOut;
 		private bool m_connectionCompleted;
+		private System.Timers.Timer m_timeoutTimer;
 		#endregion
 	}
 }

@@ -511,8 +511,8 @@ namespace Evdador.Podium.Config
 				// Mend our UI
 				EnableUI();
 				// The list is fetched again so it shows what is left on the server after the
-				// failure.
-				Reset();
+				// failure, on the UI thread as the removal above.
+				m_podcastListView.Invoke(new EventHandler(delegate(object s, EventArgs e) { Reset(); }), this, EventArgs.Empty);
 			}
 		}
 

@@ -1,4 +1,10 @@
+using System;
+using System.Diagnostics;
 using System.Drawing;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 using static Evdador.Podium.Config.Tests.Harness;
@@ -115,6 +121,47 @@ namespace Evdador.Podium.Config.Tests
 				ClickAndWait(form, "m_testConnectionButton", result);
 				Assert.Equal(Text("TestFtpConnectionSucceeded"), result.Text);
 			});
+		}
+
+		[Fact]
+		public void TestConnectionThatHangsTimesOutAtOnce()
+		{
+			// A server that sends its greeting a byte a second for 6 s, never ending the line.
+			TcpListener server = new TcpListener(IPAddress.Loopback, 0);
+			server.Start();
+			ManualResetEvent greeting = new ManualResetEvent(false), closed = new ManualResetEvent(false);
+			new Thread(delegate()
+			{
+				using (TcpClient client = server.AcceptTcpClient())
+				{
+					for (int second = 0; second < 6; second++)
+					{
+						client.GetStream().WriteByte((byte)'2');
+						greeting.Set();
+						Thread.Sleep(1000);
+					}
+				}
+				closed.Set();
+			}) { IsBackground = true }.Start();
+			Ui(delegate
+			{
+				ConfigurationForm form = StartOnServer("/");
+				Get<TextBox>(form, "m_portTextBox").Text = ((IPEndPoint)server.LocalEndpoint).Port.ToString();
+				Get<Button>(form, "m_testConnectionButton").PerformClick();
+				Assert.True(greeting.WaitOne(10000));
+				// As the timer does after 60 s.
+				Stopwatch watch = Stopwatch.StartNew();
+				form.GetType().GetMethod("TestConnectionTimeoutTimer_Elapsed", BindingFlags.NonPublic | BindingFlags.Instance)
+					.Invoke(form, new object[] { Get<System.Timers.Timer>(form, "m_timeoutTimer"), null });
+				Assert.True(watch.Elapsed < TimeSpan.FromSeconds(3), "The window hung for " + watch.Elapsed);
+				Assert.Equal(Text("ConnectionTimeout", 60), Get<Label>(form, "m_testConnectionResultsLabel").Text);
+				Assert.True(Get<TabControl>(form, "m_tabControl").Enabled);
+				// The late result of the dropped test reaches the window before it closes.
+				WaitFor(() => closed.WaitOne(0));
+				watch.Restart();
+				WaitFor(() => watch.Elapsed > TimeSpan.FromSeconds(2));
+			});
+			server.Stop();
 		}
 
 		[Fact]

@@ -469,7 +469,8 @@ namespace Evdador.Podium.Config.Interface
 		}
 
 		/// <summary>
-		/// Drops the connection of a test that is still running.
+		/// Drops the connection of a test that is still running. The client waits for its running
+		/// command before it is released, so that is done on a worker thread and the caller goes on.
 		/// </summary>
 		public void TestDisconnect(string reason)
 		{
@@ -478,7 +479,8 @@ namespace Evdador.Podium.Config.Interface
 				if (m_testClient != null)
 				{
 					Trace.WriteLine(reason, TraceLevel.Info);
-					m_testClient.Dispose();
+					FtpClient client = m_testClient;
+					Run(delegate { client.Dispose(); }, true);
 				}
 			}
 		}
