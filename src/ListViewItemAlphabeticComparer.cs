@@ -59,8 +59,8 @@ namespace Evdador.Podium.Config
 			{
 				throw new ArgumentException("ListViewItemAlphabeticComparer can only compare ListViewItem classes!");
 			}
-			ListViewItem.ListViewSubItem xItem = (ListViewItem.ListViewSubItem)x.SubItems[m_column];
-			ListViewItem.ListViewSubItem yItem = (ListViewItem.ListViewSubItem)y.SubItems[m_column];
+			ListViewItem.ListViewSubItem xItem = x.SubItems[m_column];
+			ListViewItem.ListViewSubItem yItem = y.SubItems[m_column];
 
 			// Culture-sensitive and case-sensitive comparison of the cell text.
 			int iResult = String.Compare(xItem.Text, yItem.Text);

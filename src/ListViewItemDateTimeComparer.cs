@@ -59,8 +59,8 @@ namespace Evdador.Podium.Config
 			{
 				throw new ArgumentException("ListViewItemDateTimeComparer can only compare ListViewItem classes!");
 			}
-			ListViewItem.ListViewSubItem xItem = (ListViewItem.ListViewSubItem)x.SubItems[m_column];
-			ListViewItem.ListViewSubItem yItem = (ListViewItem.ListViewSubItem)y.SubItems[m_column];
+			ListViewItem.ListViewSubItem xItem = x.SubItems[m_column];
+			ListViewItem.ListViewSubItem yItem = y.SubItems[m_column];
 
 
 			// Both cells must carry a DateTime Tag, as ListPodcast sets for the date column.
