@@ -330,8 +330,7 @@ namespace Evdador.Podium.Config
 
 			// Load the application icon.
 			Icon = Resources.ToolFactoryConfigurationIcon;
-			string productApplicationName = ProductApplicationName;
-			Text = productApplicationName;
+			Text = ProductApplicationName;
 
 			PodcastConfiguration config = PodcastConfiguration.Instance;
 			// Load failures are reported but do not stop the form from being built. The
@@ -378,8 +377,7 @@ namespace Evdador.Podium.Config
         {
             get
             {
-                string key = "ToolFactory_ApplicationName";
-                return Sr.GetString(key);
+                return Sr.GetString("ToolFactory_ApplicationName");
             }
         }
 

@@ -209,8 +209,7 @@ namespace Evdador.Podium.Config
 		{
 			get
 			{
-				PodcastConfiguration podcast = PodcastConfiguration.Instance;
-				return podcast.Busy;
+				return PodcastConfiguration.Instance.Busy;
 			}
 		}
 
@@ -221,8 +220,7 @@ namespace Evdador.Podium.Config
 		{
 			get
 			{
-				PodcastConfiguration podcast = PodcastConfiguration.Instance;
-				return podcast.BusyReason;
+				return PodcastConfiguration.Instance.BusyReason;
 			}
 		}
 		#endregion
@@ -444,8 +442,7 @@ namespace Evdador.Podium.Config
 			// starts.
 			foreach (int i in m_podcastListView.SelectedIndices)
 			{
-				string podcastToDelete = m_podcastListView.Items[i].Text;
-				podcastsToDelete.Add(podcastToDelete);
+				podcastsToDelete.Add(m_podcastListView.Items[i].Text);
 			}
 
 			DisableUI();
@@ -476,10 +473,8 @@ namespace Evdador.Podium.Config
 						// Remove items not using an iterator (this can cause problems)
 						for (int i = 0; i < m_podcastListView.Items.Count; i++)
 						{
-							ListViewItem item = m_podcastListView.Items[i];
-							string itemName = item.Text;
 							// The item whose name is the last part of the deleted path is removed.
-							if (deletePodcast.PodcastPath.Substring(deletePodcast.PodcastPath.LastIndexOf('/') + 1) == itemName)
+							if (deletePodcast.PodcastPath.Substring(deletePodcast.PodcastPath.LastIndexOf('/') + 1) == m_podcastListView.Items[i].Text)
 							{
 								m_podcastListView.Items.RemoveAt(i);
 								break;
