@@ -17,7 +17,7 @@ namespace Evdador.Podium.Config
 		#region Private Variables
 		private IContainer components;
 		private ListView m_podcastListView;
-		private ColumnHeader m_podcastColumnColumnHeader;
+		private ColumnHeader m_podcastNameColumnHeader;
 		private ColumnHeader m_modifiedDateColumnHeader;
 		private Button m_deletePodcastButton;
 		private Label m_SpaceAvailableLabel;
@@ -58,7 +58,7 @@ namespace Evdador.Podium.Config
 		private void InitializeComponent()
 		{
 			this.m_podcastListView = new System.Windows.Forms.ListView();
-			this.m_podcastColumnColumnHeader = new System.Windows.Forms.ColumnHeader();
+			this.m_podcastNameColumnHeader = new System.Windows.Forms.ColumnHeader();
 			this.m_modifiedDateColumnHeader = new System.Windows.Forms.ColumnHeader();
 			this.m_deletePodcastButton = new System.Windows.Forms.Button();
 			this.m_SpaceAvailableLabel = new System.Windows.Forms.Label();
@@ -74,7 +74,7 @@ namespace Evdador.Podium.Config
 			// 
 			this.m_podcastListView.AutoArrange = false;
 			this.m_podcastListView.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] {
-            this.m_podcastColumnColumnHeader,
+            this.m_podcastNameColumnHeader,
             this.m_modifiedDateColumnHeader});
 			this.m_podcastListView.Enabled = false;
 			this.m_podcastListView.FullRowSelect = true;
@@ -89,10 +89,10 @@ namespace Evdador.Podium.Config
 			this.m_podcastListView.View = System.Windows.Forms.View.Details;
 			this.m_podcastListView.KeyDown += new System.Windows.Forms.KeyEventHandler(this.OnKeyDown);
 			// 
-			// m_podcastColumnColumnHeader
+			// m_podcastNameColumnHeader
 			// 
-			this.m_podcastColumnColumnHeader.Text = "Podcast name";
-			this.m_podcastColumnColumnHeader.Width = 379;
+			this.m_podcastNameColumnHeader.Text = "Podcast name";
+			this.m_podcastNameColumnHeader.Width = 379;
 			// 
 			// m_modifiedDateColumnHeader
 			// 
@@ -614,7 +614,7 @@ namespace Evdador.Podium.Config
 			{
 				listView.ListViewItemSorter = new ListViewItemDateTimeComparer(e.Column, listView);
 			}
-			else if (e.Column == m_podcastColumnColumnHeader.Index)
+			else if (e.Column == m_podcastNameColumnHeader.Index)
 			{
 				listView.ListViewItemSorter = new ListViewItemAlphabeticComparer(e.Column, listView);
 			}
