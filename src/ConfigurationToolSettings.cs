@@ -34,7 +34,7 @@ namespace Evdador.Podium.Config
             this.m_LabelNewPassword = new System.Windows.Forms.Label();
             this.m_LabelConfirmNewPassword = new System.Windows.Forms.Label();
             this.m_TextBoxNewPassword = new System.Windows.Forms.TextBox();
-            this.m_TextboxComfirmPassword = new System.Windows.Forms.TextBox();
+            this.m_TextboxConfirmPassword = new System.Windows.Forms.TextBox();
             this.m_ConfigFileDirFolderBrowseDialog = new System.Windows.Forms.FolderBrowserDialog();
             this.m_CheckBoxPublishPassword = new System.Windows.Forms.CheckBox();
             this.m_LabelPasswordDescription = new System.Windows.Forms.Label();
@@ -99,14 +99,14 @@ namespace Evdador.Podium.Config
             this.m_TextBoxNewPassword.TabIndex = 6;
             this.m_TextBoxNewPassword.TextChanged += new System.EventHandler(this.PasswordTextBox_TextChanged);
             // 
-            // m_TextboxComfirmPassword
+            // m_TextboxConfirmPassword
             // 
-            this.m_TextboxComfirmPassword.Location = new System.Drawing.Point(139, 142);
-            this.m_TextboxComfirmPassword.Name = "m_TextboxComfirmPassword";
-            this.m_TextboxComfirmPassword.PasswordChar = '*';
-            this.m_TextboxComfirmPassword.Size = new System.Drawing.Size(258, 20);
-            this.m_TextboxComfirmPassword.TabIndex = 7;
-            this.m_TextboxComfirmPassword.TextChanged += new System.EventHandler(this.PasswordTextBox_TextChanged);
+            this.m_TextboxConfirmPassword.Location = new System.Drawing.Point(139, 142);
+            this.m_TextboxConfirmPassword.Name = "m_TextboxConfirmPassword";
+            this.m_TextboxConfirmPassword.PasswordChar = '*';
+            this.m_TextboxConfirmPassword.Size = new System.Drawing.Size(258, 20);
+            this.m_TextboxConfirmPassword.TabIndex = 7;
+            this.m_TextboxConfirmPassword.TextChanged += new System.EventHandler(this.PasswordTextBox_TextChanged);
             // 
             // m_CheckBoxPublishPassword
             // 
@@ -146,7 +146,7 @@ namespace Evdador.Podium.Config
             this.groupBox1.Controls.Add(this.label3);
             this.groupBox1.Controls.Add(this.label2);
             this.groupBox1.Controls.Add(this.m_LabelPasswordDescription);
-            this.groupBox1.Controls.Add(this.m_TextboxComfirmPassword);
+            this.groupBox1.Controls.Add(this.m_TextboxConfirmPassword);
             this.groupBox1.Controls.Add(this.m_TextBoxNewPassword);
             this.groupBox1.Controls.Add(this.m_LabelConfirmNewPassword);
             this.groupBox1.Controls.Add(this.m_LabelNewPassword);
@@ -292,7 +292,7 @@ namespace Evdador.Podium.Config
             bool enabled = UsingPasswords();
 
             m_TextBoxNewPassword.Enabled = enabled;
-            m_TextboxComfirmPassword.Enabled = enabled;
+            m_TextboxConfirmPassword.Enabled = enabled;
 
             CheckPasswords();
         }
@@ -320,7 +320,7 @@ namespace Evdador.Podium.Config
             m_CheckBoxPublishPassword.Checked = config.PublishPasswordChecking;
 
             m_TextBoxNewPassword.Text = config.Password;
-            m_TextboxComfirmPassword.Text = config.Password;
+            m_TextboxConfirmPassword.Text = config.Password;
             
             // Runs after both check boxes and both text boxes are filled, so the enabled state and
             // the match note reflect the loaded values.
@@ -392,7 +392,7 @@ namespace Evdador.Podium.Config
                 // The password is stored only when both entries match; two empty entries store an
                 // empty password. On a mismatch, the check box flags are still saved but the old
                 // password is kept.
-                if (saveTextPasswords && (m_TextBoxNewPassword.Text == m_TextboxComfirmPassword.Text))
+                if (saveTextPasswords && (m_TextBoxNewPassword.Text == m_TextboxConfirmPassword.Text))
                 {
                     config.Password = m_TextBoxNewPassword.Text;
                 }
@@ -410,7 +410,7 @@ namespace Evdador.Podium.Config
 
         public bool PasswordsMatch()
         {
-            return (m_TextBoxNewPassword.Text == m_TextboxComfirmPassword.Text);
+            return (m_TextBoxNewPassword.Text == m_TextboxConfirmPassword.Text);
         }
 
         private void CheckPasswords()
@@ -449,7 +449,7 @@ namespace Evdador.Podium.Config
         private Label m_LabelNewPassword;
         private Label m_LabelConfirmNewPassword;
         private TextBox m_TextBoxNewPassword;
-        private TextBox m_TextboxComfirmPassword;
+        private TextBox m_TextboxConfirmPassword;
         private FolderBrowserDialog m_ConfigFileDirFolderBrowseDialog;
         private bool m_bSettingsLoaded;
         #endregion

@@ -28,7 +28,7 @@ namespace Evdador.Podium.Config.Tests
 				ConfigurationToolSettings settings = Get<ConfigurationToolSettings>(form, "m_configurationToolSettings");
 				Call(Get<CheckBox>(settings, "m_CheckBoxPublishPassword"), "OnClick", EventArgs.Empty);
 				Get<TextBox>(settings, "m_TextBoxNewPassword").Text = "secret";
-				Get<TextBox>(settings, "m_TextboxComfirmPassword").Text = "secret";
+				Get<TextBox>(settings, "m_TextboxConfirmPassword").Text = "secret";
 				Get<Button>(form, "m_okButton").PerformClick();
 				Assert.True(form.IsDisposed);
 				PodcastConfiguration config = Reload();

@@ -17,7 +17,7 @@ namespace Evdador.Podium.Config.Tests
 		private static void SetPasswords(ConfigurationToolSettings settings, string password, string confirmation)
 		{
 			Get<TextBox>(settings, "m_TextBoxNewPassword").Text = password;
-			Get<TextBox>(settings, "m_TextboxComfirmPassword").Text = confirmation;
+			Get<TextBox>(settings, "m_TextboxConfirmPassword").Text = confirmation;
 		}
 
 		[Fact]
