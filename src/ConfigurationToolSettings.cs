@@ -29,7 +29,7 @@ namespace Evdador.Podium.Config
 
         private void InitializeComponent()
         {
-            this.label1 = new System.Windows.Forms.Label();
+            this.m_LabelOptionsFileLocation = new System.Windows.Forms.Label();
             this.m_CheckboxPassword = new System.Windows.Forms.CheckBox();
             this.m_LabelNewPassword = new System.Windows.Forms.Label();
             this.m_LabelConfirmNewPassword = new System.Windows.Forms.Label();
@@ -38,25 +38,25 @@ namespace Evdador.Podium.Config
             this.m_ConfigFileDirFolderBrowseDialog = new System.Windows.Forms.FolderBrowserDialog();
             this.m_CheckBoxPublishPassword = new System.Windows.Forms.CheckBox();
             this.m_LabelPasswordDescription = new System.Windows.Forms.Label();
-            this.label2 = new System.Windows.Forms.Label();
-            this.groupBox1 = new System.Windows.Forms.GroupBox();
+            this.m_LabelSamePassword = new System.Windows.Forms.Label();
+            this.m_GroupBoxPasswordProtection = new System.Windows.Forms.GroupBox();
             this.m_passwordMatchLabel = new System.Windows.Forms.Label();
-            this.label3 = new System.Windows.Forms.Label();
-            this.groupBox2 = new System.Windows.Forms.GroupBox();
+            this.m_LabelSetPasswords = new System.Windows.Forms.Label();
+            this.m_GroupBoxOptionsFile = new System.Windows.Forms.GroupBox();
             this.m_ComboBoxConfigurationFileDirectory = new System.Windows.Forms.ComboBox();
             this.m_ButtonBrowse = new System.Windows.Forms.Button();
-            this.groupBox1.SuspendLayout();
-            this.groupBox2.SuspendLayout();
+            this.m_GroupBoxPasswordProtection.SuspendLayout();
+            this.m_GroupBoxOptionsFile.SuspendLayout();
             this.SuspendLayout();
             // 
-            // label1
+            // m_LabelOptionsFileLocation
             // 
-            this.label1.AutoSize = true;
-            this.label1.Location = new System.Drawing.Point(13, 20);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(438, 13);
-            this.label1.TabIndex = 0;
-            this.label1.Text = "Set a location where you would like to save your options OR choose an existing op" +
+            this.m_LabelOptionsFileLocation.AutoSize = true;
+            this.m_LabelOptionsFileLocation.Location = new System.Drawing.Point(13, 20);
+            this.m_LabelOptionsFileLocation.Name = "m_LabelOptionsFileLocation";
+            this.m_LabelOptionsFileLocation.Size = new System.Drawing.Size(438, 13);
+            this.m_LabelOptionsFileLocation.TabIndex = 0;
+            this.m_LabelOptionsFileLocation.Text = "Set a location where you would like to save your options OR choose an existing op" +
                 "tions file.";
             // 
             // m_CheckboxPassword
@@ -131,33 +131,33 @@ namespace Evdador.Podium.Config
             this.m_LabelPasswordDescription.Text = "If you set a publishing password your options file will also require a password." +
                 "";
             // 
-            // label2
+            // m_LabelSamePassword
             // 
-            this.label2.AutoSize = true;
-            this.label2.Location = new System.Drawing.Point(136, 176);
-            this.label2.Name = "label2";
-            this.label2.Size = new System.Drawing.Size(304, 13);
-            this.label2.TabIndex = 9;
-            this.label2.Text = "The same password will be used for the options and publishing.";
+            this.m_LabelSamePassword.AutoSize = true;
+            this.m_LabelSamePassword.Location = new System.Drawing.Point(136, 176);
+            this.m_LabelSamePassword.Name = "m_LabelSamePassword";
+            this.m_LabelSamePassword.Size = new System.Drawing.Size(304, 13);
+            this.m_LabelSamePassword.TabIndex = 9;
+            this.m_LabelSamePassword.Text = "The same password will be used for the options and publishing.";
             // 
-            // groupBox1
+            // m_GroupBoxPasswordProtection
             // 
-            this.groupBox1.Controls.Add(this.m_passwordMatchLabel);
-            this.groupBox1.Controls.Add(this.label3);
-            this.groupBox1.Controls.Add(this.label2);
-            this.groupBox1.Controls.Add(this.m_LabelPasswordDescription);
-            this.groupBox1.Controls.Add(this.m_TextboxConfirmPassword);
-            this.groupBox1.Controls.Add(this.m_TextBoxNewPassword);
-            this.groupBox1.Controls.Add(this.m_LabelConfirmNewPassword);
-            this.groupBox1.Controls.Add(this.m_LabelNewPassword);
-            this.groupBox1.Controls.Add(this.m_CheckBoxPublishPassword);
-            this.groupBox1.Controls.Add(this.m_CheckboxPassword);
-            this.groupBox1.Location = new System.Drawing.Point(15, 113);
-            this.groupBox1.Name = "groupBox1";
-            this.groupBox1.Size = new System.Drawing.Size(613, 206);
-            this.groupBox1.TabIndex = 10;
-            this.groupBox1.TabStop = false;
-            this.groupBox1.Text = "Password Protection";
+            this.m_GroupBoxPasswordProtection.Controls.Add(this.m_passwordMatchLabel);
+            this.m_GroupBoxPasswordProtection.Controls.Add(this.m_LabelSetPasswords);
+            this.m_GroupBoxPasswordProtection.Controls.Add(this.m_LabelSamePassword);
+            this.m_GroupBoxPasswordProtection.Controls.Add(this.m_LabelPasswordDescription);
+            this.m_GroupBoxPasswordProtection.Controls.Add(this.m_TextboxConfirmPassword);
+            this.m_GroupBoxPasswordProtection.Controls.Add(this.m_TextBoxNewPassword);
+            this.m_GroupBoxPasswordProtection.Controls.Add(this.m_LabelConfirmNewPassword);
+            this.m_GroupBoxPasswordProtection.Controls.Add(this.m_LabelNewPassword);
+            this.m_GroupBoxPasswordProtection.Controls.Add(this.m_CheckBoxPublishPassword);
+            this.m_GroupBoxPasswordProtection.Controls.Add(this.m_CheckboxPassword);
+            this.m_GroupBoxPasswordProtection.Location = new System.Drawing.Point(15, 113);
+            this.m_GroupBoxPasswordProtection.Name = "m_GroupBoxPasswordProtection";
+            this.m_GroupBoxPasswordProtection.Size = new System.Drawing.Size(613, 206);
+            this.m_GroupBoxPasswordProtection.TabIndex = 10;
+            this.m_GroupBoxPasswordProtection.TabStop = false;
+            this.m_GroupBoxPasswordProtection.Text = "Password Protection";
             // 
             // m_passwordMatchLabel
             // 
@@ -169,26 +169,26 @@ namespace Evdador.Podium.Config
             this.m_passwordMatchLabel.TabIndex = 11;
             this.m_passwordMatchLabel.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             // 
-            // label3
+            // m_LabelSetPasswords
             // 
-            this.label3.AutoSize = true;
-            this.label3.Location = new System.Drawing.Point(13, 30);
-            this.label3.Name = "label3";
-            this.label3.Size = new System.Drawing.Size(76, 13);
-            this.label3.TabIndex = 10;
-            this.label3.Text = "Set passwords";
+            this.m_LabelSetPasswords.AutoSize = true;
+            this.m_LabelSetPasswords.Location = new System.Drawing.Point(13, 30);
+            this.m_LabelSetPasswords.Name = "m_LabelSetPasswords";
+            this.m_LabelSetPasswords.Size = new System.Drawing.Size(76, 13);
+            this.m_LabelSetPasswords.TabIndex = 10;
+            this.m_LabelSetPasswords.Text = "Set passwords";
             // 
-            // groupBox2
+            // m_GroupBoxOptionsFile
             // 
-            this.groupBox2.Controls.Add(this.m_ComboBoxConfigurationFileDirectory);
-            this.groupBox2.Controls.Add(this.label1);
-            this.groupBox2.Controls.Add(this.m_ButtonBrowse);
-            this.groupBox2.Location = new System.Drawing.Point(15, 17);
-            this.groupBox2.Name = "groupBox2";
-            this.groupBox2.Size = new System.Drawing.Size(613, 90);
-            this.groupBox2.TabIndex = 11;
-            this.groupBox2.TabStop = false;
-            this.groupBox2.Text = "Option file";
+            this.m_GroupBoxOptionsFile.Controls.Add(this.m_ComboBoxConfigurationFileDirectory);
+            this.m_GroupBoxOptionsFile.Controls.Add(this.m_LabelOptionsFileLocation);
+            this.m_GroupBoxOptionsFile.Controls.Add(this.m_ButtonBrowse);
+            this.m_GroupBoxOptionsFile.Location = new System.Drawing.Point(15, 17);
+            this.m_GroupBoxOptionsFile.Name = "m_GroupBoxOptionsFile";
+            this.m_GroupBoxOptionsFile.Size = new System.Drawing.Size(613, 90);
+            this.m_GroupBoxOptionsFile.TabIndex = 11;
+            this.m_GroupBoxOptionsFile.TabStop = false;
+            this.m_GroupBoxOptionsFile.Text = "Option file";
             // 
             // m_ComboBoxConfigurationFileDirectory
             // 
@@ -214,14 +214,14 @@ namespace Evdador.Podium.Config
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.Controls.Add(this.groupBox2);
-            this.Controls.Add(this.groupBox1);
+            this.Controls.Add(this.m_GroupBoxOptionsFile);
+            this.Controls.Add(this.m_GroupBoxPasswordProtection);
             this.Name = "ConfigurationToolSettings";
             this.Size = new System.Drawing.Size(684, 346);
-            this.groupBox1.ResumeLayout(false);
-            this.groupBox1.PerformLayout();
-            this.groupBox2.ResumeLayout(false);
-            this.groupBox2.PerformLayout();
+            this.m_GroupBoxPasswordProtection.ResumeLayout(false);
+            this.m_GroupBoxPasswordProtection.PerformLayout();
+            this.m_GroupBoxOptionsFile.ResumeLayout(false);
+            this.m_GroupBoxOptionsFile.PerformLayout();
             this.ResumeLayout(false);
         }
 
@@ -442,7 +442,7 @@ namespace Evdador.Podium.Config
         #region Member Variables
 
         private IContainer components = null;
-        private Label label1;
+        private Label m_LabelOptionsFileLocation;
         private ComboBox m_ComboBoxConfigurationFileDirectory;
         private Button m_ButtonBrowse;
         private CheckBox m_CheckboxPassword;
@@ -455,10 +455,10 @@ namespace Evdador.Podium.Config
         #endregion
         private CheckBox m_CheckBoxPublishPassword;
         private Label m_LabelPasswordDescription;
-        private Label label2;
-        private GroupBox groupBox1;
-        private GroupBox groupBox2;
-        private Label label3;
+        private Label m_LabelSamePassword;
+        private GroupBox m_GroupBoxPasswordProtection;
+        private GroupBox m_GroupBoxOptionsFile;
+        private Label m_LabelSetPasswords;
         private Label m_passwordMatchLabel;
 
         private int m_previousConfigurationDirectoryIndex;
