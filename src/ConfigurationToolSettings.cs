@@ -539,11 +539,11 @@ namespace Evdador.Podium.Config
                                                     MessageBoxButtons.OK, MessageBoxIcon.Error);
 
             }
-            catch (ConfigDirectoryNotFoundException dnfe)
+            catch (ConfigDirectoryNotFoundException cdnfe)
             {
                 ResetAll();
 
-                String sErrMsg = String.Format(Sr.GetString("DirectoryNotFound", dnfe.Directory));
+                String sErrMsg = String.Format(Sr.GetString("DirectoryNotFound", cdnfe.Directory));
                 System.Windows.Forms.MessageBox.Show(sErrMsg, ConfigurationForm.ProductApplicationName,
                                                     MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
