@@ -658,7 +658,7 @@ namespace Evdador.Podium.Config
 						// The cell shows the short date, while the Tag keeps the full DateTime
 						// that ListViewItemDateTimeComparer sorts on.
 						podcastItem.SubItems.Add(podcast.LastModified.ToShortDateString());
-						podcastItem.SubItems[1].Tag = podcast.LastModified;
+						podcastItem.SubItems[m_modifiedDateColumnHeader.Index].Tag = podcast.LastModified;
 						m_podcastListView.Items.Add(podcastItem);
 					}
 				}
