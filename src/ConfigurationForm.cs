@@ -1000,7 +1000,6 @@ namespace Evdador.Podium.Config
 
 		private void UpdateDistributionUserInterface()
 		{
-			PodcastConfiguration.GetInstance();
 			m_usernameTextBox.Enabled = !m_anonymousCheckBox.Checked;
 			m_passwordTextBox.Enabled = !m_anonymousCheckBox.Checked;
 		}
